@@ -1,0 +1,14 @@
+using System;
+
+namespace MigrationLegacy.LegacyClasses {
+    [Serializable]
+    public class Pocket {
+        public int PocketID { get; set; }
+        public int Drawer { get; set; }
+        public int X { get; set; }
+        public int Y { get; set; }
+        public int Width { get; set; }
+        public int Height { get; set; }
+        public int? Tolerance { get; set; }
+    }
+}
