@@ -161,9 +161,7 @@ namespace MigrationLegacy
             foreach (var filepath in files)
             {
                 String fileName = Path.GetFileName(filepath);
-                // This search is case-sensitive while the filter above is not, so a name ending
-                // "wrongtool.jpg" passes the filter but is skipped here.
-                int extensionIndex = fileName.IndexOf("WrongTool");
+                int extensionIndex = fileName.IndexOf("WrongTool", StringComparison.OrdinalIgnoreCase);
 
                 // if no "WrongTool", ignore
                 if (extensionIndex != -1)
