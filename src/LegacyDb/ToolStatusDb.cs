@@ -33,7 +33,7 @@ namespace MigrationLegacy.LegacyDb {
                 StatusId = System.Convert.ToInt32(dr["StatusId"]),
                 EmployeeId = (System.Convert.IsDBNull(dr["EmployeeId"])) ? (int?)null : System.Convert.ToInt32(dr["EmployeeId"]),
                 DateApplied = System.Convert.ToDateTime(dr["DateApplied"]),
-                State = System.Convert.ToInt32(dr["StatusId"]),
+                State = System.Convert.ToInt32(dr["State"]),
                 Notify = System.Convert.ToInt32(dr["Notify"])
             };
             return obj;

@@ -26,8 +26,8 @@ INSERT INTO Tools VALUES
 CREATE TABLE CombinedMaintenance (ToolId INT NOT NULL, Type INT NOT NULL, DueDate DATETIME, Interval INT, Uses INT, Interval2 INT);
 INSERT INTO CombinedMaintenance VALUES (1, 1, '2021-06-30 00:00:00', 90, NULL, NULL), (2, 2, NULL, NULL, 500, 25);
 
-CREATE TABLE ToolStatuses (ToolId INT NOT NULL, StatusId INT NOT NULL, EmployeeId INT, DateApplied DATETIME NOT NULL, Notify INT NOT NULL);
-INSERT INTO ToolStatuses VALUES (2, 3, 1, '2021-01-15 12:00:00', 1), (3, 4, NULL, '2021-02-01 07:45:30', 0);
+CREATE TABLE ToolStatuses (ToolId INT NOT NULL, StatusId INT NOT NULL, EmployeeId INT, DateApplied DATETIME NOT NULL, State INT NOT NULL, Notify INT NOT NULL);
+INSERT INTO ToolStatuses VALUES (2, 3, 1, '2021-01-15 12:00:00', 2, 1), (3, 4, NULL, '2021-02-01 07:45:30', 1, 0);
 
 CREATE TABLE Employees (EmployeeId INT NOT NULL, EmployeeNumber NVARCHAR(20), BadgeNumber NVARCHAR(20), EmployeeName NVARCHAR(50));
 INSERT INTO Employees VALUES (1, 'E-100', '0042', 'Ann Archer'), (2, 'E-101', NULL, 'Bo Baker');

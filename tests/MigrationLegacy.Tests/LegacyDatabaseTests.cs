@@ -64,6 +64,7 @@ namespace MigrationLegacy.Tests
             Assert.Equal(new int?[] { 3, null, 1 }, data.ToolList.Select(t => t.ColorTag));
             Assert.Equal(4007, data.RegionList[1].CameraID);
             Assert.Null(data.IssuedToolList[1].WorkOrder);
+            Assert.Equal(new[] { 2, 1 }, data.ToolStatusList.Select(s => s.State));
             Assert.Equal(15, data.BoxParameters.DefaultTolerance);
             Assert.Null(data.BoxParameters.ScannerConfiguration);
             Assert.Equal("Line 3 Cabinet", data.BoxParameters.BoxName);
