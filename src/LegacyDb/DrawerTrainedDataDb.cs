@@ -43,10 +43,10 @@ namespace MigrationLegacy.LegacyDb
             return new DrawerTrainedData
                        {
                            DrawerID = Convert.ToInt32(dr["DrawerId"]),
-                           CamerasTrained = (Boolean)Convert.ToBoolean(dr["CamerasTrained"]),
+                           CamerasTrained = Convert.ToBoolean(dr["CamerasTrained"]),
                            NumTools = Convert.IsDBNull(dr["NumTools"]) ? null : (int?)Convert.ToInt32(dr["NumTools"]),
-                           AbsentSigTrained = (Boolean)Convert.ToBoolean(dr["AbsentSigTrained"]),
-                           PresentSigTrained = (Boolean)Convert.ToBoolean(dr["PresentSigTrained"])
+                           AbsentSigTrained = Convert.ToBoolean(dr["AbsentSigTrained"]),
+                           PresentSigTrained = Convert.ToBoolean(dr["PresentSigTrained"])
                        };
         }
     }

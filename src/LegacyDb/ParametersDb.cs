@@ -59,7 +59,7 @@ namespace MigrationLegacy.LegacyDb {
                 dynamicSql.Parameters.Add(new SqlParameter("@paramName", paramName));
                 using (var readerSql = dynamicSql.ExecuteReader()) {
                     if (readerSql.Read()) {
-                        return Convert.IsDBNull(readerSql[0]) ? (string)null : System.Convert.ToString(readerSql[0]);
+                        return Convert.IsDBNull(readerSql[0]) ? null : System.Convert.ToString(readerSql[0]);
                     }
                     return null;
                 }

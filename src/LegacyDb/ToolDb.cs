@@ -54,12 +54,12 @@ namespace MigrationLegacy.LegacyDb {
                 PartNumber = System.Convert.ToString(dr["PartNumber"]),
                 Drawer = System.Convert.ToInt32(dr["Drawer"]),
                 VerificationRequired = System.Convert.ToBoolean(dr["VerificationRequired"]),
-                UserDefined01 = (System.Convert.IsDBNull(dr["UserDefined01"])) ? (string)null : System.Convert.ToString(dr["UserDefined01"]),
-                UserDefined02 = (System.Convert.IsDBNull(dr["UserDefined02"])) ? (string)null : System.Convert.ToString(dr["UserDefined02"]),
-                DefaultPartNumber = (System.Convert.IsDBNull(dr["DefaultPartNumber"])) ? (string)null : System.Convert.ToString(dr["DefaultPartNumber"]),
-                DefaultToolName = (System.Convert.IsDBNull(dr["DefaultToolName"])) ? (string)null : System.Convert.ToString(dr["DefaultToolName"]),
+                UserDefined01 = (System.Convert.IsDBNull(dr["UserDefined01"])) ? null : System.Convert.ToString(dr["UserDefined01"]),
+                UserDefined02 = (System.Convert.IsDBNull(dr["UserDefined02"])) ? null : System.Convert.ToString(dr["UserDefined02"]),
+                DefaultPartNumber = (System.Convert.IsDBNull(dr["DefaultPartNumber"])) ? null : System.Convert.ToString(dr["DefaultPartNumber"]),
+                DefaultToolName = (System.Convert.IsDBNull(dr["DefaultToolName"])) ? null : System.Convert.ToString(dr["DefaultToolName"]),
                 PocketID = (System.Convert.IsDBNull(dr["PocketId"])) ? (int?)null : System.Convert.ToInt32(dr["PocketId"]),
-                Tag = (System.Convert.IsDBNull(dr["Tag"])) ? (string)null : System.Convert.ToString(dr["Tag"]),
+                Tag = (System.Convert.IsDBNull(dr["Tag"])) ? null : System.Convert.ToString(dr["Tag"]),
                 ImageTimeStamp = (System.Convert.IsDBNull(dr["ImageTimeStamp"])) ? (System.DateTime?)null : System.Convert.ToDateTime(dr["ImageTimeStamp"]),
                 ColorTag = (!includeColorTagColumn) ? (int?)null : ((System.Convert.IsDBNull(dr["ColorTag"])) ? (int?)null : System.Convert.ToInt32(dr["ColorTag"]))
             };
