@@ -33,13 +33,12 @@ namespace MigrationLegacy.LegacyDb {
         /// on DBNull.
         /// </summary>
         private static ParentLocation ExtractFromDataReader(DbDataReader dr) {
-            var obj = new ParentLocation {
+            return new ParentLocation {
                 ParentId = System.Convert.ToInt32(dr["ParentId"]),
                 Location = System.Convert.ToString(dr["Location"]),
                 Deactivated = System.Convert.ToBoolean(dr["Deactivated"]),
                 WorkOrderEntryEnabled = System.Convert.ToBoolean(dr["WorkOrderEntryEnabled"])
             };
-            return obj;
         }
     }
 }

@@ -29,7 +29,7 @@ namespace MigrationLegacy.LegacyDb {
         /// Every column except Tolerance must be non-null, and a DBNull in any of them throws.
         /// </summary>
         private static Pocket ExtractFromDataReader(DbDataReader dr) {
-            var obj = new Pocket {
+            return new Pocket {
                 PocketID = System.Convert.ToInt32(dr["PocketId"]),
                 Drawer = System.Convert.ToInt32(dr["Drawer"]),
                 X = System.Convert.ToInt32(dr["X"]),
@@ -38,7 +38,6 @@ namespace MigrationLegacy.LegacyDb {
                 Height = System.Convert.ToInt32(dr["Height"]),
                 Tolerance = (System.Convert.IsDBNull(dr["Tolerance"])) ? (int?)null : System.Convert.ToInt32(dr["Tolerance"])
             };
-            return obj;
         }
     }
 }

@@ -48,7 +48,7 @@ namespace MigrationLegacy.LegacyDb {
         /// other columns become null when the database holds DBNull.
         /// </summary>
         private static Tool ExtractFromDataReader(DbDataReader dr, bool includeColorTagColumn) {
-            var obj = new Tool {
+            return new Tool {
                 ToolID = System.Convert.ToInt32(dr["ToolID"]),
                 ToolName = System.Convert.ToString(dr["ToolName"]),
                 PartNumber = System.Convert.ToString(dr["PartNumber"]),
@@ -63,7 +63,6 @@ namespace MigrationLegacy.LegacyDb {
                 ImageTimeStamp = (System.Convert.IsDBNull(dr["ImageTimeStamp"])) ? (System.DateTime?)null : System.Convert.ToDateTime(dr["ImageTimeStamp"]),
                 ColorTag = (!includeColorTagColumn) ? (int?)null : ((System.Convert.IsDBNull(dr["ColorTag"])) ? (int?)null : System.Convert.ToInt32(dr["ColorTag"]))
             };
-            return obj;
         }
     }
 }

@@ -30,13 +30,12 @@ namespace MigrationLegacy.LegacyDb {
         /// back to a case-insensitive match.
         /// </summary>
         private static ToolRegion ExtractFromDataReader(DbDataReader dr) {
-            var obj = new ToolRegion {
+            return new ToolRegion {
                 CameraID = System.Convert.ToInt32(dr["cameraID"]),
                 Camera = (System.Convert.IsDBNull(dr["camera"])) ? (int?)null : System.Convert.ToInt32(dr["camera"]),
                 PixelCount = (System.Convert.IsDBNull(dr["pixelCount"])) ? (int?)null : System.Convert.ToInt32(dr["pixelCount"]),
                 PocketID = (System.Convert.IsDBNull(dr["PocketId"])) ? (int?)null : System.Convert.ToInt32(dr["PocketId"])
             };
-            return obj;
         }
     }
 }

@@ -28,7 +28,7 @@ namespace MigrationLegacy.LegacyDb {
         /// DateApplied and Notify must be non-null, because Convert throws on DBNull.
         /// </summary>
         private static ToolStatus ExtractFromDataReader(DbDataReader dr) {
-            var obj = new ToolStatus {
+            return new ToolStatus {
                 ToolId = System.Convert.ToInt32(dr["ToolId"]),
                 StatusId = System.Convert.ToInt32(dr["StatusId"]),
                 EmployeeId = (System.Convert.IsDBNull(dr["EmployeeId"])) ? (int?)null : System.Convert.ToInt32(dr["EmployeeId"]),
@@ -36,7 +36,6 @@ namespace MigrationLegacy.LegacyDb {
                 State = System.Convert.ToInt32(dr["State"]),
                 Notify = System.Convert.ToInt32(dr["Notify"])
             };
-            return obj;
         }
     }
 
