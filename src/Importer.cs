@@ -121,8 +121,8 @@ namespace MigrationLegacy
                 {
                     // Uses the last "drawer" occurrence: for "drawer12.foam", index is 0 + 6 = 6
                     // and the substring up to the dot at 8 is "12".
-                    int Index = ("drawer".Length) + srcFileName.LastIndexOf("drawer", StringComparison.OrdinalIgnoreCase);
-                    string dstFileIndex = srcFileName.Substring(Index, extensionIndex - Index);
+                    int drawerNumberIndex = ("drawer".Length) + srcFileName.LastIndexOf("drawer", StringComparison.OrdinalIgnoreCase);
+                    string dstFileIndex = srcFileName.Substring(drawerNumberIndex, extensionIndex - drawerNumberIndex);
 
                     int drawerNumber = -1;
 
@@ -161,16 +161,16 @@ namespace MigrationLegacy
             foreach (var filepath in files)
             {
                 String fileName = Path.GetFileName(filepath);
-                int extensionIndex = fileName.IndexOf("WrongTool", StringComparison.OrdinalIgnoreCase);
+                int wrongToolIndex = fileName.IndexOf("WrongTool", StringComparison.OrdinalIgnoreCase);
 
                 // if no "WrongTool", ignore
-                if (extensionIndex != -1)
+                if (wrongToolIndex != -1)
                 {
 
                     // For "drawer7WrongTool.jpg", index is 6 and "WrongTool" starts at 7, giving
                     // "7".
-                    int Index = ("drawer".Length) + fileName.LastIndexOf("drawer", StringComparison.OrdinalIgnoreCase);
-                    string dstFileIndex= fileName.Substring(Index, extensionIndex - Index);
+                    int drawerNumberIndex = ("drawer".Length) + fileName.LastIndexOf("drawer", StringComparison.OrdinalIgnoreCase);
+                    string dstFileIndex= fileName.Substring(drawerNumberIndex, wrongToolIndex - drawerNumberIndex);
 
                     int drawerNumber = -1;
 
